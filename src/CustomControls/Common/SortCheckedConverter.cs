@@ -1,0 +1,30 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+
+namespace MovieMaker.MaterialModule.CustomControls.Common
+{
+    public class SortCheckedConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var result = false;
+            // The converter is true only when the value's text equals the parameter's text, for
+            // example "Name" == "Name". Null or unset values give false.
+            if (value != null && value != DependencyProperty.UnsetValue)
+            {
+                result = value.ToString() == parameter.ToString();
+            }
+
+            return result;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // The parameter is written back whenever the target changes, so the bound value
+            // becomes this option's own value.
+            return parameter;
+        }
+    }
+}

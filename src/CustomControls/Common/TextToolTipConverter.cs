@@ -1,0 +1,61 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+
+namespace MovieMaker.MaterialModule.CustomControls.Common
+{
+    public class TextToolTipConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value == null)
+                return null;
+
+            var txt = value as TextBlock;
+
+            if (txt == null)
+                return string.Empty;
+
+            // 100 is the default width threshold. A parameter that does not parse as an integer
+            // also falls back to 100.
+            var t = 100;
+
+            if (parameter != null && !int.TryParse(parameter.ToString(), out t))
+            {
+                t = 100;
+            }
+
+            // The tooltip is returned only when the measured text is at least t wide. Returning
+            // null means no tooltip appears.
+            if (MeasureString(txt).Width < t)
+            {
+                return null;
+            }
+
+            return txt.Text;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return string.Empty;
+        }
+
+        private Size MeasureString(TextBlock textBlock)
+        {
+            // The width is measured at a fixed size of 12, not at the TextBlock's FontSize, so the
+            // threshold is compared against the 12-point width.
+            var formattedText = new FormattedText(
+                                     textBlock.Text,
+                                     CultureInfo.CurrentCulture,
+                                     System.Windows.FlowDirection.LeftToRight,
+                                     new Typeface(textBlock.FontFamily, textBlock.FontStyle, textBlock.FontWeight, textBlock.FontStretch),
+                                     12,
+                                     Brushes.Black,
+                                     new NumberSubstitution());
+            return new Size(formattedText.Width, formattedText.Height);
+        }
+    }
+}

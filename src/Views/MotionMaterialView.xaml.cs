@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using MovieMaker.MaterialModule.CustomControls;
+using MovieMaker.MaterialModule.Helper;
+using MovieMaker.MaterialModule.Models;
+using MovieMaker.MaterialModule.ViewModels;
+using MovieMaker.Models;
+using MovieMaker.Models.Interfaces;
+using MovieMaker.MVVM;
+using System.Windows;
+using System.Windows.Controls;
+using MovieMaker.Models.General;
+using MVVMLight.Messaging;
+using System.ComponentModel;
+
+namespace MovieMaker.MaterialModule.Views
+{
+    /// <summary>
+    /// MotionMaterialView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MotionMaterialView : View
+    {
+        protected override System.Type VMType => typeof(MotionMaterialVM);
+
+        private DragDropFeedback _dragDropFeedback;
+        private MotionMaterialVM _ViewModel = null;
+
+        public MotionMaterialView()
+        {
+            InitializeComponent();
+            // In the designer the constructor stops here, so nothing is registered and the view
+            // model stays null.
+            if (DesignerProperties.GetIsInDesignMode(this))
+            {
+                return;
+            }
+            _dragDropFeedback = new DragDropFeedback(this, 124, 70);
+
+            Messenger.Default.Register<List<MaterialModel>>(this, MaterialTokenType.Motion_Token_MouseMove, DoMouseMove);
+            // Read once from DataContext. The refresh methods do nothing when it is not a
+            // MotionMaterialVM.
+            _ViewModel = DataContext as MotionMaterialVM;
+            Loaded += MotionMaterialView_Loaded;
+        }
+
+        private void MotionMaterialView_Loaded(object sender, RoutedEventArgs e)
+        {
+            // A search left in the box is rerun every time the panel is loaded again, using an
+            // empty-string argument.
+            if (!string.IsNullOrEmpty(_ViewModel.SearchContent))
+                _ViewModel.SearchCommand.Execute(string.Empty);
+        }
+
+        public void RefreshCategory(List<ICategory> categories)
+        {
+            _ViewModel?.RefreshCategory(categories);
+        }
+
+        public void RefreshCategoryItems(List<ICategory> categories, string categoryName, List<MaterialModel> materials)
+        {
+            _ViewModel?.RefreshCategoryItems(categories, categoryName, materials);
+        }
+
+        /// <summary>
+        /// Handles Motion_Token_MouseMove. Log lines are labelled "PanAndZoom", not Motion, so
+        /// searches of the log must use that label.
+        /// </summary>
+        private void DoMouseMove(IEnumerable<MaterialModel> obj)
+        {
+            foreach (var material in obj)
+            {
+                m_logger.Log(LogFactory.LogType.INFO, "Drop PanAndZoom name(" + material.DisplayName + ") category(" + material.Category + ")");
+            }
+            _dragDropFeedback.DoDragDrop(obj);
+        }
+    }
+}
