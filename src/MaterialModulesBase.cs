@@ -13,7 +13,6 @@ using MovieMaker.Models.Interfaces;
 using MovieMaker.Models.Model;
 using MovieMaker.Models.Model.RatioModel;
 using MovieMaker.Models.Model.ResourceUpdateModels;
-using MovieMaker.Models.ProjectModel;
 using MovieMaker.Translation;
 using MovieMaker.UICommon.Dialog;
 using System;
@@ -25,6 +24,7 @@ using System.Configuration;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
+using EnumType = MovieMaker.Models.Model.EnumType;
 
 namespace MovieMaker.MaterialModule
 {

@@ -1,6 +1,5 @@
 using MovieMaker.MaterialModule.ViewModels;
 using MovieMaker.Models.Interfaces;
-using MovieMaker.Themes.UserControl;
 using MovieMaker.Translation;
 using System;
 using System.Windows;

@@ -1,12 +1,6 @@
-using AutoTaskService.DTO;
-using MovieMaker.AutoTask;
 using MovieMaker.AutoTaskService.Interfaces;
-using MovieMaker.BLL;
 using MovieMaker.Bll.Interfaces;
 using MovieMaker.Config;
-using MovieMaker.Const;
-using MovieMaker.Constants;
-using MovieMaker.Frontend.Service;
 using MovieMaker.GAService.ITF;
 using MovieMaker.Infrastructure.Interfaces;
 using MovieMaker.LogFactory.ITF;
@@ -27,6 +21,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.ViewModels
 {

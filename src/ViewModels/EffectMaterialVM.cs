@@ -1,13 +1,7 @@
 using System.Collections.Generic;
-using AutoTaskService.DTO;
-using MovieMaker.AutoTask;
 using MovieMaker.AutoTaskService.Interfaces;
-using MovieMaker.BLL;
 using MovieMaker.Bll.Interfaces;
 using MovieMaker.Config;
-using MovieMaker.Const;
-using MovieMaker.Constants;
-using MovieMaker.Frontend.Service;
 using MovieMaker.GAService.ITF;
 using MovieMaker.Infrastructure.Interfaces;
 using MovieMaker.LogFactory.ITF;
@@ -22,6 +16,7 @@ using MovieMaker.MaterialModule.Models;
 using MovieMaker.MaterialModule.ViewModels;
 using MVVMLight.Messaging;
 using System.Windows;
+using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.ViewModels
 {

@@ -11,18 +11,14 @@ using MovieMaker.LogFactory.ITF;
 using MovieMaker.MaterialModule.Models;
 using MovieMaker.Models;
 using MovieMaker.Models.Base;
-using MovieMaker.Models.Config;
 using MovieMaker.Models.Interfaces;
 using MovieMaker.Models.JsonModels;
 using MovieMaker.Models.Model;
 using MovieMaker.Models.Model.ResourceUpdateModels;
 using MovieMaker.Models.OperationFlow;
 using MovieMaker.UICommon.Dialog;
-using MovieMaker.UICommon.Helpers;
-using MovieMaker.UICommon.ViewModels;
-using MovieMaker.UICommon.ViewModels.Resource;
-using MovieMaker.UICommon.Views.Resource;
 using MVVMLight.Messaging;
+using EnumType = MovieMaker.Models.Model.EnumType;
 
 namespace MovieMaker.MaterialModule.ViewModels
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using MovieMaker.AutoTaskService.Interfaces;
-using MovieMaker.AutoTaskService.Period;
 using MovieMaker.GAService.ITF;
 using MovieMaker.GAService.Models;
 using MovieMaker.GAService.Models.Material;
@@ -13,7 +12,6 @@ using MovieMaker.LogFactory.ITF;
 using MovieMaker.MaterialModule.Models;
 using MovieMaker.Models;
 using MovieMaker.Models.Base;
-using MovieMaker.Models.Config;
 using MovieMaker.Models.Interfaces;
 using MovieMaker.Models.Interfaces.ProfessionalTrack;
 using MovieMaker.Models.JsonModels;
@@ -22,11 +20,8 @@ using MovieMaker.Models.Model.ProfessionalTrack.Enum;
 using MovieMaker.Models.Model.ResourceUpdateModels;
 using MovieMaker.Models.OperationFlow;
 using MovieMaker.UICommon.Dialog;
-using MovieMaker.UICommon.Helpers;
-using MovieMaker.UICommon.ViewModels;
-using MovieMaker.UICommon.ViewModels.Resource;
-using MovieMaker.UICommon.Views.Resource;
 using MVVMLight.Messaging;
+using EnumType = MovieMaker.Models.Model.EnumType;
 
 namespace MovieMaker.MaterialModule.ViewModels
 {

@@ -6,17 +6,14 @@ namespace MovieMaker.MaterialModule.ViewModels
 	using MovieMaker.Infrastructure.Interfaces;
 	using MovieMaker.LogFactory.ITF;
 	using MovieMaker.Models;
-	using MovieMaker.Models.Enum;
 	using MovieMaker.Models.Interfaces;
 	using MovieMaker.Models.Model.EnumType;
 	using MovieMaker.UICommon.Dialog;
-	using MAEnum = MovieMaker.AutoTaskService.Models.Enum;
 	using GAModels = GAService.Models.Material;
 	using MovieMaker.GAService.ITF;
 	using MovieMaker.MaterialModule.Models;
 	using MVVMLight.Messaging;
 	using MovieMaker.Models.JsonModels;
-	using MovieMaker.UICommon.Contents;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;

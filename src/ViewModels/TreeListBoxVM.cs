@@ -16,7 +16,6 @@ using System.Windows;
 using MovieMaker.Models.Model.ResourceUpdateModels;
 using MovieMaker.Models;
 using System.Collections;
-using MovieMaker.Models.API.Resp;
 
 namespace MovieMaker.MaterialModule.ViewModels
 {

@@ -10,6 +10,7 @@ using MovieMaker.MVVM;
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.Views
 {

@@ -7,14 +7,10 @@ using MovieMaker.Models.Interfaces;
 using MovieMaker.MVVM;
 using System.Windows;
 using System.Windows.Controls;
-using MovieMaker.Models.General;
 using MovieMaker.MaterialModule.CustomControls;
 using MVVMLight.Messaging;
-using MovieMaker.Commands;
 using System.ComponentModel;
-using MovieMaker.MaterialModule.ViewModels.VisualEffects;
-using MovieMaker.Global;
-using MovieMaker.MaterialModule.CustomControls.TransitionEffectListBox;
+using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.Views
 {

@@ -10,6 +10,7 @@ using MovieMaker.MVVM;
 using System.Windows.Controls;
 using System.ComponentModel;
 using MVVMLight.Messaging;
+using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.Views
 {

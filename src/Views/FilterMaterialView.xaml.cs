@@ -9,14 +9,13 @@ using MovieMaker.Models.Interfaces;
 using MovieMaker.MVVM;
 using System.Linq;
 using System.Windows;
-using MovieMaker.Models.General;
 using MovieMaker.MaterialModule.CustomControls;
 using System.Threading.Tasks;
 using MVVMLight.Messaging;
 using MovieMaker.DependencyInjection;
 using MovieMaker.Models.CustomerListBoxModel;
-using MovieMaker.Models.VideoEffect;
 using System.ComponentModel;
+using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.Views
 {

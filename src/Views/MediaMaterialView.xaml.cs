@@ -10,14 +10,13 @@ using System.Windows.Controls;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using MovieMaker.Commands;
 using System.ComponentModel;
 using MovieMaker.MaterialModule.CustomControls;
-using MovieMaker.Models.General;
 using MVVMLight.Messaging;
 using MovieMaker.GuideService.Interfaces;
 using MovieMaker.DependencyInjection;
 using System.Threading.Tasks;
+using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.Views
 {

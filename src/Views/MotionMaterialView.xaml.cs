@@ -8,9 +8,9 @@ using MovieMaker.Models.Interfaces;
 using MovieMaker.MVVM;
 using System.Windows;
 using System.Windows.Controls;
-using MovieMaker.Models.General;
 using MVVMLight.Messaging;
 using System.ComponentModel;
+using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.Views
 {

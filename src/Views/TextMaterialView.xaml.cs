@@ -6,12 +6,11 @@ using MovieMaker.Models;
 using MovieMaker.Models.Interfaces;
 using MovieMaker.MVVM;
 using System.Windows;
-using MovieMaker.Models.General;
 using MovieMaker.MaterialModule.CustomControls;
 using MVVMLight.Messaging;
-using MovieMaker.MaterialModule.ViewModels.VisualEffects;
 using System.Windows.Controls;
 using System.ComponentModel;
+using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.Views
 {

@@ -3,7 +3,6 @@ using MovieMaker.MaterialModule.Helper;
 using MovieMaker.MaterialModule.Models;
 using MovieMaker.MaterialModule.ViewModels;
 using MovieMaker.MVVM;
-using MovieMaker.Infrastructure.Impl;
 using MovieMaker.Models;
 using MovieMaker.Models.Interfaces;
 using System;
@@ -11,6 +10,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using MVVMLight.Messaging;
+using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.Views
 {

@@ -1,5 +1,6 @@
 using MovieMaker.Common.Base;
 using MovieMaker.Common.Utls;
+using MovieMaker.MaterialModule.CustomControls.Common;
 using MovieMaker.Models.Interfaces;
 using MovieMaker.Models.Model.EnumType;
 using MovieMaker.UICommon;
@@ -51,8 +52,8 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
                 if (m_vm != null)
                 {
                     MVVMLight.Messaging.Messenger.Default.Send(
-                        Tuple.Create<Point, Models.MaterialModel, Visibility>(agrs.Item1, agrs.Item2, Visibility.Visible),
-                        Models.Model.EnumType.MessageTokenType.MaterialPictureMouseMove);
+                        Tuple.Create<Point, MovieMaker.Models.MaterialModel, Visibility>(agrs.Item1, agrs.Item2, Visibility.Visible),
+                        MovieMaker.Models.Model.EnumType.MessageTokenType.MaterialPictureMouseMove);
                 }
             });
         }
@@ -196,7 +197,7 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
 
                 // The Tag must be a MaterialModelProxy. For any other IListBoxItemData, the cast
                 // yields null and reading RealData throws.
-                m_previewEventQueue.OnHandler(e, Tuple.Create(physicalPt, ((vm as Models.CustomerListBoxModel.MaterialModelProxy).RealData as Models.MaterialModel)));
+                m_previewEventQueue.OnHandler(e, Tuple.Create(physicalPt, ((vm as MovieMaker.Models.CustomerListBoxModel.MaterialModelProxy).RealData as MovieMaker.Models.MaterialModel)));
             }
         }
 
@@ -217,8 +218,8 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
                 m_previewEventQueue.Clear();
                 m_isMouseOver = false;
                 MVVMLight.Messaging.Messenger.Default.Send(
-                    Tuple.Create(new Point(), (Models.MaterialModel)null, Visibility.Collapsed),
-                    Models.Model.EnumType.MessageTokenType.MaterialPictureMouseMove);
+                    Tuple.Create(new Point(), (MovieMaker.Models.MaterialModel)null, Visibility.Collapsed),
+                    MovieMaker.Models.Model.EnumType.MessageTokenType.MaterialPictureMouseMove);
             }
         }
         #endregion
