@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("MovieMaker.Core")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+847198ce48ea316ac3dad3ba49dc4e607957cf46")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+7cee2c77048c296a63d90faef497974a843514d8")]
 [assembly: System.Reflection.AssemblyProductAttribute("MovieMaker.Core")]
 [assembly: System.Reflection.AssemblyTitleAttribute("MovieMaker.Core")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
