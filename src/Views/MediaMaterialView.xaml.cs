@@ -44,6 +44,7 @@ namespace MovieMaker.MaterialModule.Views
                 return;
             }
             _dragDropFeedback = new DragDropFeedback(this, 124, 70);
+            mediaListBox.listBox.ContextMenu.Opened += ContextMenu_Opened;
 
             Messenger.Default.Register<List<MaterialModel>>(this, MaterialTokenType.Media_Token_MouseMove, DoMouseMove);
             _ViewModel = DataContext as MediaMaterialVM;
