@@ -371,7 +371,7 @@ namespace MovieMaker.MaterialModule.ViewModels
             if (_guideService.IsShowGuide())
             {
                 files = m_fileOpration.GetFilesWithoutAudio(false);
-                _isUserImport = files.Any();
+                _isUserImport = files?.Any() == true;
             }
             else
             {

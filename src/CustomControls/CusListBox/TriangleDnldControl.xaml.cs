@@ -39,11 +39,11 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
             }
         }
         /// <summary>
-        /// This metadata default is a single BitmapImage, and every instance that has no
-        /// FillDnldImg of its own shows it.
+        /// This metadata default is a single BitmapImage, loaded from the module's resources, and
+        /// every instance that has no FillDnldImg of its own shows it.
         /// </summary>
         public static readonly DependencyProperty FillDnldImgProperty =
-                    DependencyProperty.Register("FillDnldImg", typeof(ImageSource), typeof(TriangleDnldControl), new PropertyMetadata(new BitmapImage() { UriSource = new Uri("/Themes/LighterSkin/Resources/dnldFace.png", UriKind.Relative) }));
+                    DependencyProperty.Register("FillDnldImg", typeof(ImageSource), typeof(TriangleDnldControl), new PropertyMetadata(new BitmapImage(new Uri("pack://application:,,,/MovieMaker.MaterialModule;component/Themes/LighterSkin/Resources/dnldFace.png"))));
 
         public string FillRgb
         {
