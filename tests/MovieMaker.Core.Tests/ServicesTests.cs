@@ -6,6 +6,7 @@ using System.Resources;
 using System.Threading;
 using MovieMaker.AutoTaskService;
 using MovieMaker.AutoTaskService.Tasks;
+using MovieMaker.Common.Base;
 using MovieMaker.Config;
 using MovieMaker.LogFactory;
 using MovieMaker.LogFactory.ITF;
@@ -36,6 +37,26 @@ namespace MovieMaker.Core.Tests
             Assert.Equal("No_Such_Key", "No_Such_Key"._T());
         }
 
+        private class TranslatedViewModel : TranslationViewModel
+        {
+            [Translation("Test_Import_Error")]
+            public string Message { get; private set; }
+        }
+
+        [Fact]
+        public void TranslationViewModel_FillsKeyedPropertiesAndRaisesThemOnLanguageChange()
+        {
+            LanguageExtend.Register(new ResourceManager("MovieMaker.Core.Tests.Strings", typeof(ServicesTests).Assembly));
+            var viewModel = new TranslatedViewModel();
+            var raised = new List<string>();
+            viewModel.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            LanguageExtend.SetLanguage(System.Globalization.CultureInfo.InvariantCulture);
+
+            Assert.Equal("Not imported:{0}{1}", viewModel.Message);
+            Assert.Contains("Message", raised);
+        }
+
         [Fact]
         public void UserConfig_KeepsValuesAcrossInstances()
         {
@@ -63,6 +84,23 @@ namespace MovieMaker.Core.Tests
             Assert.True(finished.Wait(5000));
             Assert.Equal(new[] { 1, 3 }, done);
             Assert.Contains(log.Lines, l => l.Contains("second") && l.Contains("broken"));
+        }
+
+        [Fact]
+        public void EventQueue_RunsOnceAfterTheLastCallAndNotAfterClear()
+        {
+            var calls = new ConcurrentQueue<object>();
+            var fired = new SemaphoreSlim(0);
+            var queue = new EventQueue((sender, arg) => { calls.Enqueue(arg); fired.Release(); }, 100);
+
+            queue.OnHandler(this, "first");
+            queue.OnHandler(this, "second");
+            Assert.True(fired.Wait(5000));
+            queue.OnHandler(this, "cleared");
+            queue.Clear();
+
+            Assert.False(fired.Wait(1000));
+            Assert.Equal(new object[] { "second" }, calls);
         }
     }
 }

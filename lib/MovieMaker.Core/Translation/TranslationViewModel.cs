@@ -16,7 +16,27 @@ namespace MovieMaker.Translation
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
+        /// <summary>
+        /// The view models with translated properties, held weakly so a language change does not
+        /// keep them alive.
+        /// </summary>
+        private static readonly List<WeakReference<TranslationViewModel>> _translated = new List<WeakReference<TranslationViewModel>>();
+
         private readonly List<PropertyInfo> _translationProperties;
+
+        static TranslationViewModel()
+        {
+            LanguageExtend.LanguageChanged += () =>
+            {
+                List<TranslationViewModel> alive;
+                lock (_translated)
+                {
+                    _translated.RemoveAll(r => !r.TryGetTarget(out _));
+                    alive = _translated.Select(r => r.TryGetTarget(out var vm) ? vm : null).Where(vm => vm != null).ToList();
+                }
+                alive.ForEach(vm => vm.Translate());
+            };
+        }
 
         public TranslationViewModel()
         {
@@ -27,7 +47,11 @@ namespace MovieMaker.Translation
                 return;
             }
             Translate();
-            LanguageExtend.LanguageChanged += Translate;
+            lock (_translated)
+            {
+                _translated.RemoveAll(r => !r.TryGetTarget(out _));
+                _translated.Add(new WeakReference<TranslationViewModel>(this));
+            }
         }
 
         private void Translate()
