@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MovieMaker.Core.Tests
 {
-    public class MediaLibraryTests
+    public class MediaLibraryTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         private readonly List<MaterialEventEntity> _events = new List<MaterialEventEntity>();
@@ -19,6 +19,14 @@ namespace MovieMaker.Core.Tests
         {
             Directory.CreateDirectory(_folder);
             _service = NewService();
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_folder))
+            {
+                Directory.Delete(_folder, true);
+            }
         }
 
         private string LibraryFile => Path.Combine(_folder, "library.json");

@@ -39,7 +39,7 @@ namespace MovieMaker.Core.Tests
         }
     }
 
-    public class OnlineResourceTests : IClassFixture<ServerFixture>
+    public class OnlineResourceTests : IClassFixture<ServerFixture>, IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         private readonly List<MaterialEventEntity> _events = new List<MaterialEventEntity>();
@@ -51,6 +51,14 @@ namespace MovieMaker.Core.Tests
             _serverUrl = server.Url;
             _service = new MaterialService(null, Path.Combine(_folder, "library.json"), Path.Combine(_folder, "thumbs"), Path.Combine(_folder, "resources"), server.Url);
             _service.MaterialEventHandler = _events.Add;
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_folder))
+            {
+                Directory.Delete(_folder, true);
+            }
         }
 
         private MaterialEventEntity Last => _events.Last();

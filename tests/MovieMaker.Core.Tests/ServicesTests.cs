@@ -67,6 +67,7 @@ namespace MovieMaker.Core.Tests
             Assert.Equal("Descending", reloaded.Get<MaterialSortConfig>("MaterialSortConfig").SortWay);
             Assert.Null(reloaded.Get<MaterialSortConfig>("Unknown"));
             Assert.False(reloaded.Get<bool>("Unknown"));
+            File.Delete(file);
         }
 
         [Fact]
