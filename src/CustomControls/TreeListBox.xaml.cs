@@ -31,6 +31,11 @@ namespace MovieMaker.MaterialModule.CustomControls
         /// choose a category in turn.
         /// </summary>
         private bool m_isScrollingToCategory;
+        /// <summary>
+        /// Set from a change of the items until the list has scrolled after it, so a refresh of
+        /// many items scrolls once.
+        /// </summary>
+        private bool m_isScrollPending;
 
         public TreeListBox()
         {
@@ -81,7 +86,16 @@ namespace MovieMaker.MaterialModule.CustomControls
         /// </summary>
         private void ItemsInfo_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(ScrollToCurrentCategory));
+            if (m_isScrollPending)
+            {
+                return;
+            }
+            m_isScrollPending = true;
+            Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() =>
+            {
+                m_isScrollPending = false;
+                ScrollToCurrentCategory();
+            }));
         }
         #endregion
 

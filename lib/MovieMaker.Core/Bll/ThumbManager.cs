@@ -43,15 +43,16 @@ namespace MovieMaker.Bll.Services
             {
                 if (!File.Exists(thumb))
                 {
-                    var scale = new System.Drawing.Size(ThumbWidth, -1);
                     if (category == MediaType.Videos)
                     {
-                        FFMpeg.Snapshot(file, thumb, scale, TimeSpan.FromSeconds(Math.Min(1, duration.TotalSeconds / 2)));
+                        // A height of 0 keeps the video's aspect ratio.
+                        FFMpeg.Snapshot(file, thumb, new System.Drawing.Size(ThumbWidth, 0), TimeSpan.FromSeconds(Math.Min(1, duration.TotalSeconds / 2)));
                     }
                     else
                     {
+                        // A height of -1 keeps the picture's aspect ratio.
                         FFMpegArguments.FromFileInput(file)
-                            .OutputToFile(thumb, true, o => o.WithVideoFilters(f => f.Scale(scale)).WithFrameOutputCount(1))
+                            .OutputToFile(thumb, true, o => o.WithVideoFilters(f => f.Scale(ThumbWidth, -1)).WithFrameOutputCount(1))
                             .ProcessSynchronously();
                     }
                 }

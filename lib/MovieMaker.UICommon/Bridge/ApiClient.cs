@@ -81,7 +81,10 @@ namespace MovieMaker.Bridge
             Task.Run(() => Service.Sort(type, sortProperty, sortDirection));
         }
 
-        private static void OnUIThread(Action action)
+        /// <summary>
+        /// Runs the action on the UI thread: at once when called there, else queued to it.
+        /// </summary>
+        internal static void OnUIThread(Action action)
         {
             var dispatcher = Application.Current?.Dispatcher;
             if (dispatcher == null || dispatcher.CheckAccess())

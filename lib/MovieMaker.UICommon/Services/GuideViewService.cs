@@ -1,8 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
+using MovieMaker.Bridge;
 using MovieMaker.Config.ITF;
 using MovieMaker.Controls;
 using MovieMaker.GuideService.Interfaces;
@@ -64,13 +64,13 @@ namespace MovieMaker.UICommon
 
         public void CloseView()
         {
-            OnUIThread(Hide);
+            ApiClient.OnUIThread(Hide);
         }
 
         public void Close()
         {
             _isShowing = false;
-            OnUIThread(Hide);
+            ApiClient.OnUIThread(Hide);
         }
 
         public void Complete()
@@ -81,7 +81,7 @@ namespace MovieMaker.UICommon
 
         private void ShowCurrent()
         {
-            OnUIThread(() =>
+            ApiClient.OnUIThread(() =>
             {
                 Hide();
                 if (_index >= _pages.Count || !(Application.Current?.MainWindow?.Content is UIElement content))
@@ -106,19 +106,6 @@ namespace MovieMaker.UICommon
                 AdornerLayer.GetAdornerLayer(_shown.AdornedElement)?.Remove(_shown);
                 _shown.Detach();
                 _shown = null;
-            }
-        }
-
-        private static void OnUIThread(Action action)
-        {
-            var dispatcher = Application.Current?.Dispatcher;
-            if (dispatcher == null || dispatcher.CheckAccess())
-            {
-                action();
-            }
-            else
-            {
-                dispatcher.Invoke(action);
             }
         }
 
