@@ -28,12 +28,12 @@ namespace MovieMaker.Bridge
 
         public static void SetMaterialEvent(Action<MaterialEventEntity> handler)
         {
-            Service.MaterialEventHandler = e => OnUIThread(() => handler(e));
+            Service.MaterialEventHandler = e => UIThread.Run(() => handler(e));
         }
 
         public void SetDownLoadProgressUp(ResourceTypes resourceType, Action<DownloadEventHandleModel> progress)
         {
-            Service.SetDownloadProgress(resourceType, m => OnUIThread(() => progress(m)));
+            Service.SetDownloadProgress(resourceType, m => UIThread.Run(() => progress(m)));
         }
 
         public void Download(ResourceTypes resourceType, List<MaterialModelProxy> items)
@@ -80,11 +80,17 @@ namespace MovieMaker.Bridge
         {
             Task.Run(() => Service.Sort(type, sortProperty, sortDirection));
         }
+    }
 
+    /// <summary>
+    /// The UI thread of the application.
+    /// </summary>
+    internal static class UIThread
+    {
         /// <summary>
         /// Runs the action on the UI thread: at once when called there, else queued to it.
         /// </summary>
-        internal static void OnUIThread(Action action)
+        public static void Run(Action action)
         {
             var dispatcher = Application.Current?.Dispatcher;
             if (dispatcher == null || dispatcher.CheckAccess())

@@ -64,13 +64,13 @@ namespace MovieMaker.UICommon
 
         public void CloseView()
         {
-            ApiClient.OnUIThread(Hide);
+            UIThread.Run(Hide);
         }
 
         public void Close()
         {
             _isShowing = false;
-            ApiClient.OnUIThread(Hide);
+            UIThread.Run(Hide);
         }
 
         public void Complete()
@@ -81,7 +81,7 @@ namespace MovieMaker.UICommon
 
         private void ShowCurrent()
         {
-            ApiClient.OnUIThread(() =>
+            UIThread.Run(() =>
             {
                 Hide();
                 if (_index >= _pages.Count || !(Application.Current?.MainWindow?.Content is UIElement content))
