@@ -35,7 +35,11 @@ namespace MovieMaker.Stubs
             {
                 server.Start();
                 Console.WriteLine($"Resource server on http://127.0.0.1:{port}/ serving {root}; press Enter to stop.");
-                Console.ReadLine();
+                // Without a console to read (started in the background), it serves until killed.
+                if (Console.ReadLine() == null)
+                {
+                    System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+                }
             }
         }
 
