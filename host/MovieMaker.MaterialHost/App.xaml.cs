@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Windows;
+using System.Windows.Input;
 using FFMpegCore;
 using Microsoft.Extensions.DependencyInjection;
 using MovieMaker.AutoTaskService;
@@ -28,7 +29,8 @@ namespace MovieMaker.MaterialHost
 {
     /// <summary>
     /// The editor's part around the material library: the services, the back end's folders and
-    /// server from App.config, one window with the panel, and the timeline's use counters.
+    /// server from App.config, one window with the panel (F1 shows the guide again), and the
+    /// timeline's stand-in.
     /// </summary>
     public partial class App : Application
     {
@@ -59,20 +61,23 @@ namespace MovieMaker.MaterialHost
                 .BuildServiceProvider();
 
             // What the panel adds to the timeline is counted there and reported back.
-            Messenger.Default.Register<List<MaterialModel>>(this, MessageTokenType.AddFileToMain_Token, RaiseAddMaterial);
-            Messenger.Default.Register<List<MaterialModel>>(this, MessageTokenType.AddMaterial, RaiseAddMaterial);
+            Messenger.Default.Register<List<MaterialModel>>(this, MessageTokenType.AddFileToMain_Token, TimeLineStandIn.AddFileToMain);
+            Messenger.Default.Register<List<MaterialModel>>(this, MessageTokenType.AddMaterial, TimeLineStandIn.RaiseAddMaterial);
 
             MainWindow = new Window { Title = "Material Library", Width = 960, Height = 640, Content = new MaterialMainView() };
+            // The editor's "show the guide again" command.
+            MainWindow.PreviewKeyDown += (s, args) =>
+            {
+                if (args.Key == Key.F1)
+                {
+                    Messenger.Default.Send<object>(null, MessageTokenType.ReShowGuide);
+                }
+            };
             if (!userConfig.Get<bool>(GuideViewService.CompletedKey))
             {
                 MainWindow.ContentRendered += (s, args) => guideService.ReStart();
             }
             MainWindow.Show();
-        }
-
-        private void RaiseAddMaterial(List<MaterialModel> materials)
-        {
-            materials.ForEach(m => MaterialService.Current.RaiseMaterialEvent(MaterialEventType.AddMaterial, m));
         }
     }
 }

@@ -106,19 +106,43 @@ namespace MovieMaker.Core.Tests
         {
             Import("Holiday.mp4", "Videos", 1);
             Import("holiday song.mp3", "Music", 1);
+            Import("Holiday.png", "Pictures", 1);
             Import("Beach.png", "Pictures", 1);
             _service.LoadCategoryItems(MaterialCategoryType.Media, "Pictures", "Name", "Ascending");
 
             _service.Search(MaterialCategoryType.Media, "HOLIDAY", "Name", "Ascending");
-            Assert.Equal("holiday song.mp3,Holiday.mp4", Names);
-            Assert.Equal(new[] { 2, 1, 1, 0 }, Last.Categories.Select(c => c.Count));
+            Assert.Equal("Holiday.png", Names);
+            Assert.Equal(new[] { 3, 1, 1, 1 }, Last.Categories.Select(c => c.Count));
 
             _service.Search(MaterialCategoryType.Media, "nothing", "Name", "Ascending");
             Assert.Empty(Last.Materials);
             Assert.Equal(0, Count("My Album"));
 
             _service.Search(MaterialCategoryType.Media, "", "Name", "Ascending");
-            Assert.Equal("Beach.png", Names);
+            Assert.Equal("Beach.png,Holiday.png", Names);
+
+            _service.LoadCategoryItems(MaterialCategoryType.Media, "My Album", "Name", "Ascending");
+            _service.Search(MaterialCategoryType.Media, "holiday", "Name", "Ascending");
+            Assert.Equal("holiday song.mp3,Holiday.mp4,Holiday.png", Names);
+        }
+
+        [Fact]
+        public void DeleteThenSort_KeepsTheDeletedOutAndCountsAgain()
+        {
+            ImportThree();
+            Import("d.mov", "Videos", 4);
+            _service.LoadCategoryItems(MaterialCategoryType.Media, "My Album", "Name", "Ascending");
+
+            _service.DeleteMaterial(Last.Materials.Where(m => m.ID == "b.mp4").ToList());
+            _service.Sort(MaterialCategoryType.Media, "Name", "Descending");
+            Assert.Equal("d.mov,c.mp3,a.png", Names);
+            Assert.Equal(new[] { 3, 1, 1, 1 }, Last.Categories.Select(c => c.Count));
+
+            _service.Search(MaterialCategoryType.Media, ".mp", "Name", "Ascending");
+            _service.DeleteMaterial(Last.Materials.ToList());
+            _service.Sort(MaterialCategoryType.Media, "Name", "Ascending");
+            Assert.Empty(Last.Materials);
+            Assert.Equal(new[] { 0, 0, 0, 0 }, Last.Categories.Select(c => c.Count));
         }
 
         [Fact]

@@ -132,6 +132,32 @@ namespace MovieMaker.Core.Tests
         }
 
         [Fact]
+        public void Download_OfAnItemAskedTwiceWhileRunningRunsOnce()
+        {
+            var reports = new ConcurrentQueue<DownloadEventHandleModel>();
+            var release = new ManualResetEventSlim();
+            _service.SetDownloadProgress(ResourceTypes.Filter, r =>
+            {
+                reports.Enqueue(new DownloadEventHandleModel { ProgressValue = r.ProgressValue, IsDownloading = r.IsDownloading });
+                release.Wait(10000);
+            });
+            _service.LoadCategoryItems(MaterialCategoryType.Filter, "Color", "", "");
+            var first = Last.Materials.Single(m => m.DisplayName == "Mono");
+            _service.LoadCategoryItems(MaterialCategoryType.Filter, "Color", "", "");
+            var second = Last.Materials.Single(m => m.DisplayName == "Mono");
+
+            _service.Download(ResourceTypes.LUTFilter, new List<MaterialModel> { first });
+            _service.Download(ResourceTypes.LUTFilter, new List<MaterialModel> { second });
+            release.Set();
+
+            Assert.True(SpinWait.SpinUntil(() => reports.Any(r => !r.IsDownloading), 10000));
+            Assert.False(SpinWait.SpinUntil(() => reports.Count(r => !r.IsDownloading) > 1, 1000));
+            Assert.Single(reports, r => r.IsDownloading && r.ProgressValue == 0);
+            Assert.True(first.IsDownload);
+            Assert.True(File.Exists(first.SourceFileAddress));
+        }
+
+        [Fact]
         public void Download_OfAMissingFileIsReportedAsFailed()
         {
             DownloadEventHandleModel last = null;

@@ -27,6 +27,7 @@ namespace MovieMaker.Bll
         private List<MaterialModel> _imported;
         private string _lastCategory = AllCategory;
         private List<MaterialModel> _lastListing = new List<MaterialModel>();
+        private string _lastSearch;
         private List<ICategory> _lastCategories;
 
         private class LibraryData
@@ -74,6 +75,8 @@ namespace MovieMaker.Bll
             {
                 var ids = materials.Select(m => m.ID).ToList();
                 _materials.RemoveAll(m => ids.Contains(m.ID));
+                _lastListing.RemoveAll(m => ids.Contains(m.ID));
+                _lastCategories = null;
                 WriteLibrary();
             }
         }
@@ -124,12 +127,14 @@ namespace MovieMaker.Bll
         public void Sort(MaterialCategoryType type, string sortProperty, string sortDirection)
         {
             List<MaterialModel> listing;
+            List<ICategory> categories;
             lock (_libraryLock)
             {
                 listing = SortMaterials(_lastListing, sortProperty, sortDirection);
                 _lastListing = listing;
+                categories = _lastCategories ??= GetMediaCategories(_materials.Where(m => string.IsNullOrEmpty(_lastSearch) || Matches(m, _lastSearch)).ToList());
             }
-            Raise(MaterialEventType.RefreshCategoryItems, type, _lastCategories ?? GetMediaCategories(_materials), _lastCategory, listing);
+            Raise(MaterialEventType.RefreshCategoryItems, type, categories, _lastCategory, listing);
         }
 
         private void LoadMediaItems(string categoryName, string sortProperty, string sortDirection)
@@ -139,6 +144,7 @@ namespace MovieMaker.Bll
             lock (_libraryLock)
             {
                 _lastCategory = categoryName;
+                _lastSearch = null;
                 listing = SortMaterials(_materials.Where(m => categoryName == AllCategory || m.Category == categoryName), sortProperty, sortDirection);
                 _lastListing = listing;
                 categories = GetMediaCategories(_materials);
@@ -156,13 +162,17 @@ namespace MovieMaker.Bll
             }
 
             List<MaterialModel> matches;
+            List<ICategory> categories;
             lock (_libraryLock)
             {
-                matches = SortMaterials(_materials.Where(m => Matches(m, searchContent)), sortProperty, sortDirection);
+                var all = _materials.Where(m => Matches(m, searchContent)).ToList();
+                matches = SortMaterials(all.Where(m => _lastCategory == AllCategory || m.Category == _lastCategory), sortProperty, sortDirection);
+                _lastSearch = searchContent;
                 _lastListing = matches;
-                _lastCategories = GetMediaCategories(matches);
+                categories = GetMediaCategories(all);
+                _lastCategories = categories;
             }
-            Raise(MaterialEventType.RefreshCategoryItems, MaterialCategoryType.Media, _lastCategories, _lastCategory, matches);
+            Raise(MaterialEventType.RefreshCategoryItems, MaterialCategoryType.Media, categories, _lastCategory, matches);
         }
 
         /// <summary>

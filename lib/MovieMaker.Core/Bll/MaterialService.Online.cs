@@ -43,6 +43,7 @@ namespace MovieMaker.Bll
         private readonly string _resourceFolder;
         private readonly Dictionary<MaterialCategoryType, List<CatalogNode>> _catalogs = new Dictionary<MaterialCategoryType, List<CatalogNode>>();
         private readonly Dictionary<MaterialCategoryType, string> _lastRoots = new Dictionary<MaterialCategoryType, string>();
+        private readonly HashSet<string> _downloading = new HashSet<string>();
 
         private class CatalogNode
         {
@@ -92,13 +93,34 @@ namespace MovieMaker.Bll
 
         /// <summary>
         /// Fetches each item's file into the resource folder in the background, reporting to the
-        /// progress handler of the resource type.
+        /// progress handler of the resource type. An item whose download is running is skipped.
         /// </summary>
         public void Download(ResourceTypes resourceType, List<MaterialModel> materials)
         {
             foreach (var material in materials)
             {
-                Task.Run(() => DownloadOne(resourceType, material));
+                string url = material.MaterialDownLoadUrl;
+                lock (_downloading)
+                {
+                    if (!_downloading.Add(url))
+                    {
+                        continue;
+                    }
+                }
+                Task.Run(() =>
+                {
+                    try
+                    {
+                        DownloadOne(resourceType, material);
+                    }
+                    finally
+                    {
+                        lock (_downloading)
+                        {
+                            _downloading.Remove(url);
+                        }
+                    }
+                });
             }
         }
 

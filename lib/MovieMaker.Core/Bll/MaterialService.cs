@@ -79,7 +79,8 @@ namespace MovieMaker.Bll
 
         /// <summary>
         /// Matches display names, ignoring case, across the whole library or catalog; an empty
-        /// text lists the current category again.
+        /// text lists the current category again. The media library lists the matches of the
+        /// current category and counts the matches of every category.
         /// </summary>
         public void Search(MaterialCategoryType type, string searchContent, string sortProperty, string sortDirection)
         {

@@ -51,12 +51,16 @@ namespace MovieMaker.UICommon
             ShowCurrent();
         }
 
+        /// <summary>
+        /// Shows the next page; past the last one the guide ends and is recorded as completed.
+        /// </summary>
         public void Next()
         {
             _index++;
             if (_index >= _pages.Count)
             {
                 Close();
+                _userConfig?.Set(CompletedKey, true);
                 return;
             }
             ShowCurrent();
@@ -73,10 +77,12 @@ namespace MovieMaker.UICommon
             UIThread.Run(Hide);
         }
 
+        /// <summary>
+        /// Marks the current step done, as Next does.
+        /// </summary>
         public void Complete()
         {
-            Close();
-            _userConfig?.Set(CompletedKey, true);
+            Next();
         }
 
         private void ShowCurrent()

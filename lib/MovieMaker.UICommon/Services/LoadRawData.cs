@@ -39,6 +39,19 @@ namespace MovieMaker.UICommon
             };
             _worker.RunWorkerCompleted += (s, e) => Close();
             Loaded += (s, e) => _worker.RunWorkerAsync();
+            // While the worker runs, the title bar's close does what the Cancel button does; the
+            // window closes once the worker has stopped.
+            Closing += (s, e) =>
+            {
+                if (_worker.IsBusy)
+                {
+                    e.Cancel = true;
+                    if (canCancel)
+                    {
+                        _worker.CancelAsync();
+                    }
+                }
+            };
             Closed += (s, e) => _closed = true;
         }
 
