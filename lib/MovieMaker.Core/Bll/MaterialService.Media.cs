@@ -28,7 +28,6 @@ namespace MovieMaker.Bll
         private string _lastCategory = AllCategory;
         private List<MaterialModel> _lastListing = new List<MaterialModel>();
         private string _lastSearch;
-        private List<ICategory> _lastCategories;
 
         private class LibraryData
         {
@@ -76,7 +75,6 @@ namespace MovieMaker.Bll
                 var ids = materials.Select(m => m.ID).ToList();
                 _materials.RemoveAll(m => ids.Contains(m.ID));
                 _lastListing.RemoveAll(m => ids.Contains(m.ID));
-                _lastCategories = null;
                 WriteLibrary();
             }
         }
@@ -132,7 +130,7 @@ namespace MovieMaker.Bll
             {
                 listing = SortMaterials(_lastListing, sortProperty, sortDirection);
                 _lastListing = listing;
-                categories = _lastCategories ??= GetMediaCategories(_materials.Where(m => string.IsNullOrEmpty(_lastSearch) || Matches(m, _lastSearch)).ToList());
+                categories = GetMediaCategories(_materials.Where(m => string.IsNullOrEmpty(_lastSearch) || Matches(m, _lastSearch)).ToList());
             }
             Raise(MaterialEventType.RefreshCategoryItems, type, categories, _lastCategory, listing);
         }
@@ -148,7 +146,6 @@ namespace MovieMaker.Bll
                 listing = SortMaterials(_materials.Where(m => categoryName == AllCategory || m.Category == categoryName), sortProperty, sortDirection);
                 _lastListing = listing;
                 categories = GetMediaCategories(_materials);
-                _lastCategories = categories;
             }
             Raise(MaterialEventType.RefreshCategoryItems, MaterialCategoryType.Media, categories, categoryName, listing);
         }
@@ -170,7 +167,6 @@ namespace MovieMaker.Bll
                 _lastSearch = searchContent;
                 _lastListing = matches;
                 categories = GetMediaCategories(all);
-                _lastCategories = categories;
             }
             Raise(MaterialEventType.RefreshCategoryItems, MaterialCategoryType.Media, categories, _lastCategory, matches);
         }
