@@ -26,7 +26,7 @@ namespace MovieMaker.MaterialModule.CustomControls
         /// </summary>
         public static readonly DependencyProperty IsBusyProperty =
             DependencyProperty.Register(nameof(IsBusy)
-                , typeof(bool), typeof(CustomBusyIndicator), new PropertyMetadata(false));
+                , typeof(bool), typeof(CustomBusyIndicator), new PropertyMetadata(false, OnIsBusyChanged));
 
         /// <summary>
         /// 内容
@@ -71,11 +71,13 @@ namespace MovieMaker.MaterialModule.CustomControls
             set
             {
                 SetValue(IsBusyProperty, value);
-                // Visibility follows IsBusy only when the CLR setter runs. Bindings and styles
-                // that set IsBusyProperty directly bypass this line and leave Visibility
-                // unchanged.
-                Visibility = value ? Visibility.Visible : Visibility.Collapsed;
             }
+        }
+
+        private static void OnIsBusyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            // Visibility follows IsBusy however it is set: the CLR setter, a binding or a style.
+            ((CustomBusyIndicator)d).Visibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Collapsed;
         }
         public object Content
         {

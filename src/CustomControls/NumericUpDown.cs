@@ -485,8 +485,8 @@ namespace MovieMaker.MaterialModule.CustomControls
         {
             var currentPercentSymbol = NumberFormatInfo.GetInstance(cultureInfo);
             // Empty text never reaches here, because ConvertTextToValue returns earlier, so
-            // First() has a character to read.
-            return text.IndexOf(currentPercentSymbol.NumberDecimalSeparator) >= 0 || text.First() != '0';
+            // First() has a character to read. A lone "0" is a number; "05" is not.
+            return text.IndexOf(currentPercentSymbol.NumberDecimalSeparator) >= 0 || text.First() != '0' || text.Length == 1;
         } 
         #endregion
     }

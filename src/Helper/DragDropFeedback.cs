@@ -149,7 +149,11 @@ namespace MovieMaker.MaterialModule.Helper
                             var dragcursor = Properties.Resources.DragDropMouse;
                             // The thumbnail is drawn first and the arrow over it, so the arrow
                             // stays visible in the top-left corner.
-                            graphics.DrawImage(System.Drawing.Image.FromFile(imagePath), 0, 0, _width, _height);
+                            // The thumbnail is disposed at once, so its file is not left locked.
+                            using (System.Drawing.Image thumb = System.Drawing.Image.FromFile(imagePath))
+                            {
+                                graphics.DrawImage(thumb, 0, 0, _width, _height);
+                            }
                             graphics.DrawImage(dragcursor, 0, 0, (int)(17.32675 * dpizoom), (int)(22.24654 * dpizoom));
                         }
                         bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);

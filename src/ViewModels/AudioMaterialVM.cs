@@ -143,13 +143,15 @@ namespace MovieMaker.MaterialModule.ViewModels
                     isNotFound = bool.Parse(keyArray[1]);
                 }
                 var id = keyArray[0];
-                // Only the first matching entry gets the stored count back, while Add and Reduce
-                // update every match.
-                var p1 = ItemsInfo.Where(t => t.ID == id && t.IsNotFound == isNotFound).FirstOrDefault();
-                if (p1 is MaterialModelProxy)
+                // Every matching entry gets the stored count back, as Add and Reduce update every
+                // match.
+                foreach (var p1 in ItemsInfo.Where(t => t.ID == id && t.IsNotFound == isNotFound))
                 {
-                    var dataObj = p1 as MaterialModelProxy;
-                    dataObj.SelectCounter = p.Value;
+                    if (p1 is MaterialModelProxy)
+                    {
+                        var dataObj = p1 as MaterialModelProxy;
+                        dataObj.SelectCounter = p.Value;
+                    }
                 }
             }
         }

@@ -521,8 +521,7 @@ namespace MovieMaker.MaterialModule.ViewModels
         }
 
         /// <summary>
-        /// Assumes the root has at least one child. A root without children would make child null
-        /// here.
+        /// Selects the root and its first child. A root without children is selected alone.
         /// </summary>
         public void SetCategoryRootByNameOfChildrenDefault(string categoryName, bool isExpanded)
         {
@@ -538,7 +537,7 @@ namespace MovieMaker.MaterialModule.ViewModels
             var child = categoryItem.Children.FirstOrDefault();
             this.CurrentSelected = child;
 
-            this.SelectCategoryByPathName(child.PathName, isExpanded);
+            this.SelectCategoryByPathName(child?.PathName ?? categoryItem.PathName, isExpanded);
         }
 
         public void SetCategorySelectByPath(MaterialCategoryItemModel materialCategoryItem)
@@ -606,12 +605,15 @@ namespace MovieMaker.MaterialModule.ViewModels
                     categoryItem.IsSelected = true;
                 }
 
-                if (categoryItem.IsSelected)
+                if (categoryItem.IsSelected && categoryItem.Children.Any(c => c.CategoryName == childrenCategoryName))
                 {
-                    if (categoryItem.Children.Any(c => c.CategoryName == childrenCategoryName))
-                    {
-                        SelectCategoryByPathName(categoryItem.Children, isExpanded, rootCategoryName, childrenCategoryName);
-                    }
+                    SelectCategoryByPathName(categoryItem.Children, isExpanded, rootCategoryName, childrenCategoryName);
+                }
+                else
+                {
+                    // An empty name matches no node, so the children of every other node are
+                    // cleared too.
+                    SelectCategoryByPathName(categoryItem.Children, isExpanded, string.Empty);
                 }
             }
         }

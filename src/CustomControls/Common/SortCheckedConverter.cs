@@ -22,9 +22,9 @@ namespace MovieMaker.MaterialModule.CustomControls.Common
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The parameter is written back whenever the target changes, so the bound value
-            // becomes this option's own value.
-            return parameter;
+            // Only the option being checked writes its parameter back, so the bound value becomes
+            // its own value; the option being unchecked leaves the source as it is.
+            return value is bool isChecked && isChecked ? parameter : Binding.DoNothing;
         }
     }
 }

@@ -260,16 +260,21 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
             eventArg.RoutedEvent = MouseWheelEvent;
             eventArg.Source = sender;
             scrllMaterial.RaiseEvent(eventArg);
+            // The original wheel is handled here, so it does not also bubble to the ScrollViewer
+            // and scroll a second time.
+            e.Handled = true;
         }
         #endregion
 
         #region Select Feature
         /// <summary>
         /// The area is in listBox coordinates. Items touching it are selected and all others are
-        /// deselected. Imported items and items without a container are left as they are.
+        /// deselected, unless Ctrl or Shift is held, which extends the existing selection. Imported
+        /// items and items without a container are left as they are.
         /// </summary>
         public void UpdateSelection(Rect area)
         {
+            bool extend = (Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Shift)) != 0;
             for (int i = 0; i<listBox.Items.Count;i++)
             {
                 if(listBox.ItemContainerGenerator.ContainerFromIndex(i) is FrameworkElement fe)
@@ -285,7 +290,7 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
                                 vm.IsSelected = true;
                                 vm.LastTimeSelectionStatus = true;
                             }
-                            else
+                            else if (!extend)
                             {
                                 vm.IsSelected = false;
                                 vm.LastTimeSelectionStatus = false;
@@ -423,8 +428,9 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // The parameter is returned whether the box was checked or unchecked.
-            return parameter;
+            // Only a box being checked returns its parameter. A box being unchecked leaves the
+            // source as it is.
+            return value is bool isChecked && isChecked ? parameter : Binding.DoNothing;
         }
     }
 }

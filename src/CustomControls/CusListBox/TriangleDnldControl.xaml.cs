@@ -166,13 +166,12 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
 
 
         /// <summary>
-        /// Only a change to Value recomputes the height and the display text. Changing MaxValue
-        /// alone leaves both stale until Value changes again.
+        /// A change to Value or MaxValue recomputes the height and the display text.
         /// </summary>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
-            if (e.Property == ValueProperty)
+            if (e.Property == ValueProperty || e.Property == MaxValueProperty)
             {
                 //计算水波的高度，转换显示的数值
                 if (Value >= 0)
