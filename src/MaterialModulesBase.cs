@@ -1,4 +1,4 @@
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using MovieMaker.Bll.Interfaces;
 using MovieMaker.Common.Utls;
 using MovieMaker.GAService.ITF;

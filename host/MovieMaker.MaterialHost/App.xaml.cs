@@ -23,7 +23,7 @@ using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Stubs;
 using MovieMaker.UICommon;
 using MovieMaker.UICommon.Dialog;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace MovieMaker.MaterialHost
 {

@@ -9,7 +9,7 @@ using MovieMaker.Models.Model;
 using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Models.Model.ProfessionalTrack.Enum;
 using MovieMaker.UICommon.EnumType;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace MovieMaker.MaterialHost
 {

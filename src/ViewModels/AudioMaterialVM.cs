@@ -15,7 +15,7 @@ using MovieMaker.UICommon;
 using MovieMaker.UICommon.Dialog;
 using MovieMaker.MaterialModule.Models;
 using MovieMaker.MaterialModule.ViewModels;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -14,7 +14,7 @@ using MovieMaker.Models.OperationFlow;
 using MovieMaker.UICommon.Dialog;
 using MovieMaker.MaterialModule.Models;
 using MovieMaker.MaterialModule.ViewModels;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using MaterialModel = MovieMaker.Models.MaterialModel;
 

@@ -17,7 +17,7 @@ using MovieMaker.Models.Model;
 using MovieMaker.Models.Model.ResourceUpdateModels;
 using MovieMaker.Models.OperationFlow;
 using MovieMaker.UICommon.Dialog;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using EnumType = MovieMaker.Models.Model.EnumType;
 
 namespace MovieMaker.MaterialModule.ViewModels

@@ -20,7 +20,7 @@ using MovieMaker.Models.Model.ProfessionalTrack.Enum;
 using MovieMaker.Models.Model.ResourceUpdateModels;
 using MovieMaker.Models.OperationFlow;
 using MovieMaker.UICommon.Dialog;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using EnumType = MovieMaker.Models.Model.EnumType;
 
 namespace MovieMaker.MaterialModule.ViewModels

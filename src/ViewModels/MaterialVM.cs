@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using MovieMaker.Bridge;
 using MovieMaker.Config.ITF;
 using MovieMaker.DependencyInjection;

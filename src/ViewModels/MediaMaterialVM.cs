@@ -25,7 +25,7 @@ using MovieMaker.Translation;
 using MovieMaker.UICommon;
 using MovieMaker.UICommon.Dialog;
 using MovieMaker.GuideService.Interfaces;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace MovieMaker.MaterialModule.ViewModels
 {

@@ -12,7 +12,7 @@ namespace MovieMaker.MaterialModule.ViewModels
 	using GAModels = GAService.Models.Material;
 	using MovieMaker.GAService.ITF;
 	using MovieMaker.MaterialModule.Models;
-	using MVVMLight.Messaging;
+	using GalaSoft.MvvmLight.Messaging;
 	using MovieMaker.Models.JsonModels;
 	using System;
 	using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using MovieMaker.Common.Utls;
 using MovieMaker.MaterialModule.CustomControls;
 using MovieMaker.MaterialModule.Helper;

@@ -8,7 +8,7 @@ using MovieMaker.MVVM;
 using System.Windows;
 using System.Windows.Controls;
 using MovieMaker.MaterialModule.CustomControls;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.ComponentModel;
 using MaterialModel = MovieMaker.Models.MaterialModel;
 

@@ -9,7 +9,7 @@ using MovieMaker.Models.Interfaces;
 using MovieMaker.MVVM;
 using System.Windows.Controls;
 using System.ComponentModel;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using MaterialModel = MovieMaker.Models.MaterialModel;
 
 namespace MovieMaker.MaterialModule.Views

@@ -11,7 +11,7 @@ using System.Linq;
 using System.Windows;
 using MovieMaker.MaterialModule.CustomControls;
 using System.Threading.Tasks;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using MovieMaker.DependencyInjection;
 using MovieMaker.Models.CustomerListBoxModel;
 using System.ComponentModel;

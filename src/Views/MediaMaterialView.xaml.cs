@@ -12,7 +12,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.ComponentModel;
 using MovieMaker.MaterialModule.CustomControls;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using MovieMaker.GuideService.Interfaces;
 using MovieMaker.DependencyInjection;
 using System.Threading.Tasks;

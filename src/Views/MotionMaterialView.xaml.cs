@@ -8,7 +8,7 @@ using MovieMaker.Models.Interfaces;
 using MovieMaker.MVVM;
 using System.Windows;
 using System.Windows.Controls;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.ComponentModel;
 using MaterialModel = MovieMaker.Models.MaterialModel;
 

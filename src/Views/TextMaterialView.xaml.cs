@@ -7,7 +7,7 @@ using MovieMaker.Models.Interfaces;
 using MovieMaker.MVVM;
 using System.Windows;
 using MovieMaker.MaterialModule.CustomControls;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Controls;
 using System.ComponentModel;
 using MaterialModel = MovieMaker.Models.MaterialModel;

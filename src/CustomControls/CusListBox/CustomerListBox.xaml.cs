@@ -51,7 +51,7 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
             {
                 if (m_vm != null)
                 {
-                    MVVMLight.Messaging.Messenger.Default.Send(
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(
                         Tuple.Create<Point, MovieMaker.Models.MaterialModel, Visibility>(agrs.Item1, agrs.Item2, Visibility.Visible),
                         MovieMaker.Models.Model.EnumType.MessageTokenType.MaterialPictureMouseMove);
                 }
@@ -217,7 +217,7 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
                 // then hides any preview already shown.
                 m_previewEventQueue.Clear();
                 m_isMouseOver = false;
-                MVVMLight.Messaging.Messenger.Default.Send(
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(
                     Tuple.Create(new Point(), (MovieMaker.Models.MaterialModel)null, Visibility.Collapsed),
                     MovieMaker.Models.Model.EnumType.MessageTokenType.MaterialPictureMouseMove);
             }
