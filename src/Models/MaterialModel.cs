@@ -93,7 +93,7 @@ namespace MovieMaker.MaterialModule.Models
         }
     }
 
-    public class MmaterialHeaderFlicker
+    public class MaterialHeaderFlicker
     {
         public MovieMaker.Models.MaterialType Type { get; set; }
 

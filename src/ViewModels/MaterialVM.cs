@@ -37,7 +37,7 @@ namespace MovieMaker.MaterialModule.ViewModels
         private MaterialModel _currentMaterialItem;
         private MediaMaterialView _mediaMaterialView;
         private TransitionMaterialView _transitionMaterialView;
-        private FilterMaterialView _effectMaterialView;
+        private FilterMaterialView _filterMaterialView;
         private TextMaterialView _textMaterialView;
         private MotionMaterialView _motionMaterialView;
         private ElementsMaterialView _elementsMaterialView;
@@ -75,9 +75,7 @@ namespace MovieMaker.MaterialModule.ViewModels
             _mediaMaterialView = new MediaMaterialView();
             _audioMaterialView = new AudioMaterialView();
             _transitionMaterialView =new TransitionMaterialView();
-            // _effectMaterialView holds the filter tab and _visualEffectMaterialView holds the
-            // effects tab. The routing switches below follow this pairing.
-            _effectMaterialView =new FilterMaterialView();
+            _filterMaterialView =new FilterMaterialView();
             _textMaterialView=new TextMaterialView();
             _motionMaterialView=new MotionMaterialView();
             _elementsMaterialView=new ElementsMaterialView();
@@ -108,7 +106,7 @@ namespace MovieMaker.MaterialModule.ViewModels
                                    "EffectGeometry",
                                     MaterialType.EffectMaterial),
                 new MaterialItemVM("MaterialModule_Filters_Header",
-                                   _effectMaterialView,
+                                   _filterMaterialView,
                                    "FilterGeometry",
                                    MaterialType.FilterMaterial),
                 new MaterialItemVM("MaterialModule_Elements_Header",
@@ -143,7 +141,7 @@ namespace MovieMaker.MaterialModule.ViewModels
             {
                 // This list is read fresh from user config on every call. The key must match the
                 // one SetNoFlicker writes, or seen versions will never suppress the flicker.
-                List<MmaterialHeaderFlicker> _mmaterialHeaderFlickers = _userConfigService?.Get<List<MmaterialHeaderFlicker>>(FlickerKeyName);
+                List<MaterialHeaderFlicker> materialHeaderFlickers = _userConfigService?.Get<List<MaterialHeaderFlicker>>(FlickerKeyName);
                 foreach (var onlineMaterialType in onlineMaterialTypes)
                 {
                     if (onlineMaterialType.IsNew)
@@ -186,7 +184,7 @@ namespace MovieMaker.MaterialModule.ViewModels
                             // and the server reports Audio version 4, the tab flickers. If the
                             // server reports version 3, the tab is marked IsNew but does not
                             // flicker. A missing config list counts as nothing seen.
-                            if (_mmaterialHeaderFlickers == null || !_mmaterialHeaderFlickers.Any(t => { return t.Type == onlineMaterialType.MaterialType && t.Version == onlineMaterialType.Version; }))
+                            if (materialHeaderFlickers == null || !materialHeaderFlickers.Any(t => { return t.Type == onlineMaterialType.MaterialType && t.Version == onlineMaterialType.Version; }))
                             {
                                 materialItemVM.Flicker = true;
                             }
@@ -224,29 +222,29 @@ namespace MovieMaker.MaterialModule.ViewModels
         {
             // A missing config entry starts an empty list, so the first selection of any tab
             // creates its record.
-            List<MmaterialHeaderFlicker> _mmaterialHeaderFlickers = _userConfigService?.Get<List<MmaterialHeaderFlicker>>(FlickerKeyName);
-            if (_mmaterialHeaderFlickers == null)
+            List<MaterialHeaderFlicker> materialHeaderFlickers = _userConfigService?.Get<List<MaterialHeaderFlicker>>(FlickerKeyName);
+            if (materialHeaderFlickers == null)
             {
-                _mmaterialHeaderFlickers = new List<MmaterialHeaderFlicker>();
+                materialHeaderFlickers = new List<MaterialHeaderFlicker>();
             }
-            var o = _mmaterialHeaderFlickers?.FirstOrDefault(t => t.Type == selectedItem.Type);
-            if (o == null)
+            var headerFlicker = materialHeaderFlickers?.FirstOrDefault(t => t.Type == selectedItem.Type);
+            if (headerFlicker == null)
             {
-                o = new MmaterialHeaderFlicker()
+                headerFlicker = new MaterialHeaderFlicker()
                 {
                     Type = selectedItem.Type,
                     Version = selectedItem.Version
                 };
-                _mmaterialHeaderFlickers.Add(o);
+                materialHeaderFlickers.Add(headerFlicker);
             }
             // The stored version is overwritten even when an entry already exists, so the record
             // always holds the version the user last opened for that type. For example, a stored
             // version 3 becomes 4 once the tab showing version 4 is selected.
-            o.Version = selectedItem.Version;
+            headerFlicker.Version = selectedItem.Version;
             selectedItem.Flicker = false;
             // The whole list is written back under the same key. Entries for other tab types are
             // kept as read.
-            _userConfigService?.Set(FlickerKeyName, _mmaterialHeaderFlickers);
+            _userConfigService?.Set(FlickerKeyName, materialHeaderFlickers);
         }
 
         private void SetMaterialEvent()
@@ -320,7 +318,7 @@ namespace MovieMaker.MaterialModule.ViewModels
                     _transitionMaterialView?.RefreshCategory(eventEntity.Categories);
                     break;
                 case MaterialCategoryType.Filter:
-                    _effectMaterialView?.RefreshCategory(eventEntity.Categories);
+                    _filterMaterialView?.RefreshCategory(eventEntity.Categories);
                     break;
                 case MaterialCategoryType.Text:
                     _textMaterialView?.RefreshCategory(eventEntity.Categories);
@@ -355,7 +353,7 @@ namespace MovieMaker.MaterialModule.ViewModels
                     _transitionMaterialView?.RefreshCategoryItems(eventEntity.Categories, eventEntity.CategoryName, eventEntity.Materials);
                     break;
                 case MaterialCategoryType.Filter:
-                    _effectMaterialView?.RefreshCategoryItems(eventEntity.Categories, eventEntity.CategoryName, eventEntity.Materials);
+                    _filterMaterialView?.RefreshCategoryItems(eventEntity.Categories, eventEntity.CategoryName, eventEntity.Materials);
                     break;
                 case MaterialCategoryType.Text:
                     _textMaterialView?.RefreshCategoryItems(eventEntity.Categories, eventEntity.CategoryName, eventEntity.Materials);
