@@ -32,14 +32,14 @@ namespace MovieMaker.MaterialModule.GuideView
 
             // The handler reads TabItem, so TabItem must be set before LayoutView is raised, or
             // TranslatePoint throws on null.
-            LayoutView += EffectGuideView_LayoutView;
+            LayoutView += AudioGuideView_LayoutView;
         }
 
         /// <summary>
         /// 界面加载完成后处理
         /// </summary>
         /// <param name="guideView"></param>
-        private void EffectGuideView_LayoutView(GuideViewPage guideView)
+        private void AudioGuideView_LayoutView(GuideViewPage guideView)
         {
             //计算音效页签的位置，使得气泡框始终在页签下方
             Point tabItemPos = _audioTabItem.TranslatePoint(new Point(0, 0), ParentContent);

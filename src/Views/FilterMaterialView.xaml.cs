@@ -46,11 +46,11 @@ namespace MovieMaker.MaterialModule.Views
             Messenger.Default.Register<List<MaterialModel>>(this, MaterialTokenType.Effect_Token_MouseMove, DoMouseMove);
             _ViewModel = DataContext as FilterMaterialVM;
 
-            Loaded += EffectMaterialView_Loaded;
+            Loaded += FilterMaterialView_Loaded;
             _guideService = System.Windows.Application.Current.GetService<IGuideService>();
         }
 
-        private void EffectMaterialView_Loaded(object sender, RoutedEventArgs e)
+        private void FilterMaterialView_Loaded(object sender, RoutedEventArgs e)
         {
             // A pending search wins over the guide. The guide is considered only when the search
             // box is empty.
@@ -60,9 +60,9 @@ namespace MovieMaker.MaterialModule.Views
             {
                 this.effectListBox.ScrollToDefault();
                 // An item that is not a MaterialModelProxy, or an empty list, gives null here, and
-                // ShowGuidView then closes the guide.
+                // ShowGuideView then closes the guide.
                 var firstItem = _ViewModel.ItemsInfo.FirstOrDefault() as MaterialModelProxy;
-                ShowGuidView(firstItem?.RealData);
+                ShowGuideView(firstItem?.RealData);
             }
             _isLoad = true;
         }
@@ -72,10 +72,10 @@ namespace MovieMaker.MaterialModule.Views
         /// for a null material or caches the thumbnail under "FilterGuidImage" and moves the guide
         /// to its next step.
         /// </summary>
-        private void ShowGuidView(MaterialModel material)
+        private void ShowGuideView(MaterialModel material)
         {
             if (!_guideService.IsShowGuide()) return;
-            AudtoDownloadFirstItem(material);
+            AutoDownloadFirstItem(material);
             Task.Delay(500)
             .ContinueWith(t =>
             {                
@@ -98,7 +98,7 @@ namespace MovieMaker.MaterialModule.Views
         /// Downloads only while the guide is showing and only if the item is not already
         /// downloaded. The item is wrapped in a one-element proxy list.
         /// </summary>
-        private void AudtoDownloadFirstItem(MaterialModel firstItem)
+        private void AutoDownloadFirstItem(MaterialModel firstItem)
         {
             if (firstItem == null || !_guideService.IsShowGuide())
                 return;
@@ -118,13 +118,13 @@ namespace MovieMaker.MaterialModule.Views
         {
             _ViewModel?.RefreshCategoryItems(categories, categoryName, materials);
             // materials must not be null, because Any and FirstOrDefault would throw. With an
-            // empty list ShowGuidView receives null and closes the guide.
+            // empty list ShowGuideView receives null and closes the guide.
             if (materials.Any())
             {
                 var item = materials.FirstOrDefault();
-                AudtoDownloadFirstItem(item);
+                AutoDownloadFirstItem(item);
             }
-            ShowGuidView(materials.FirstOrDefault());
+            ShowGuideView(materials.FirstOrDefault());
         }
 
         private void DoMouseMove(IEnumerable<MaterialModel> obj)

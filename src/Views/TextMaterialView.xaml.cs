@@ -34,7 +34,7 @@ namespace MovieMaker.MaterialModule.Views
             }
             _dragDropFeedback = new DragDropFeedback(this, 124, 70);
 
-            Messenger.Default.Register<List<MaterialModel>>(this, MaterialTokenType.Text_Token_MouseMove, DouMouseMove);
+            Messenger.Default.Register<List<MaterialModel>>(this, MaterialTokenType.Text_Token_MouseMove, DoMouseMove);
             // Read once from DataContext. The refresh methods do nothing when it is not a
             // TextMaterialVM.
             _ViewModel = DataContext as TextMaterialVM;
@@ -63,7 +63,7 @@ namespace MovieMaker.MaterialModule.Views
         /// Handles Text_Token_MouseMove. Each dragged text material is logged with name and
         /// category before the drag starts.
         /// </summary>
-        private void DouMouseMove(IEnumerable<MaterialModel> obj)
+        private void DoMouseMove(IEnumerable<MaterialModel> obj)
         {
             foreach (var material in obj)
             {
