@@ -125,7 +125,7 @@ namespace MovieMaker.MaterialModule.ViewModels
             Messenger.Default.Register<string>(this, MessageTokenType.MediaMaterial__CloseSelectedMenuOption_Receive, args => { });
 
             this.SupportDelete = true;
-            InitDeaultData();
+            InitDefaultData();
             this.CanSort = true;
         }
 
@@ -150,7 +150,7 @@ namespace MovieMaker.MaterialModule.ViewModels
             };
             _userConfig.Set<MaterialSortConfig>("MaterialSortConfig", config);
         }
-        private void InitDeaultData()
+        private void InitDefaultData()
         {
             this.LoadSortConfig();
             Categories.Add(new MaterialModelCategory("My Album", true, 1, "", 0, false) { TranslationKey = "MaterialModule_Category_My_Album" });
@@ -249,8 +249,8 @@ namespace MovieMaker.MaterialModule.ViewModels
                 {
                     isNotFound = Boolean.Parse(arr[1]);
                 }
-                string ID = arr[0];
-                MaterialModelProxy materialModelProxy = ItemsInfo.Where(t => (t.ID == ID && t.IsNotFound == isNotFound)).FirstOrDefault<IListBoxItemData>() as MaterialModelProxy;
+                string id = arr[0];
+                MaterialModelProxy materialModelProxy = ItemsInfo.Where(t => (t.ID == id && t.IsNotFound == isNotFound)).FirstOrDefault<IListBoxItemData>() as MaterialModelProxy;
 
                 if (materialModelProxy != null)
                 {
@@ -385,7 +385,7 @@ namespace MovieMaker.MaterialModule.ViewModels
                 // After an import the view switches to the first category so the new files are
                 // visible.
                 if (CurrentSelected.CategoryName != "My Album")
-                    CurrentSelected = Categories.FirstOrDefault(a => true);
+                    CurrentSelected = Categories.FirstOrDefault();
                 LoadCategoryItems();
             }
         }
@@ -472,17 +472,17 @@ namespace MovieMaker.MaterialModule.ViewModels
             try
             {
                 loadDlg.SetMaxnum(files.Count);
-                loadDlg.DoWork(delegate (object ss, DoWorkEventArgs ee)
+                loadDlg.DoWork(delegate (object sender, DoWorkEventArgs args)
                 {
                     ThumbManager thumb = new ThumbManager(m_logger, PathUtils.ThumbCachePath);
                     {
-                        BackgroundWorker BW = (ss as BackgroundWorker);
+                        BackgroundWorker worker = sender as BackgroundWorker;
                         //对文件进行遍历
                         for (int i = 0; i < files.Count; i++)
                         {
                             // Cancelling from the progress dialog stops at the next file. Files
                             // already imported stay imported.
-                            if (BW.CancellationPending)
+                            if (worker.CancellationPending)
                             {
                                 break;
                             }
@@ -499,7 +499,7 @@ namespace MovieMaker.MaterialModule.ViewModels
                             {
                                 modelItem = importMaterial.ImportMaterials.Find((t => t.SourceFileAddress == files[i]));
 
-                                BW.ReportProgress(i + 1, files[i]);
+                                worker.ReportProgress(i + 1, files[i]);
 
                                 m_logger.Log(LogType.Info, "import material file [" + files[i] + "]");
 

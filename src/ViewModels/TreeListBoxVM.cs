@@ -48,18 +48,18 @@ namespace MovieMaker.MaterialModule.ViewModels
 
         public MaterialCategoryType MaterialCategory { get; }
 
-        public event DeletateRefreshData RefreshData;
+        public event DelegateRefreshData RefreshData;
 
-        public event DeletateItemSelected ItemSelected;
+        public event DelegateItemSelected ItemSelected;
 
-        public delegate void DeletateItemSelected(IListBoxItemData boxItemData);
+        public delegate void DelegateItemSelected(IListBoxItemData boxItemData);
 
-        public delegate void DeletateRefreshData(bool isLoadCategory);
+        public delegate void DelegateRefreshData(bool isLoadCategory);
 
         /// <summary>
         /// 下载全部所属类目Name
         /// </summary>
-        public string DownloadCateogry { get; set; }
+        public string DownloadCategory { get; set; }
 
         private bool menuItemDownAllEnable = false;
 
@@ -249,7 +249,7 @@ namespace MovieMaker.MaterialModule.ViewModels
         public override void DoDownloadAll(object obj)
         {
             var categories = this.ItemsInfo.ToList()
-                .Where(i => i.CategoryName == this.DownloadCateogry)
+                .Where(i => i.CategoryName == this.DownloadCategory)
                 .ToList()
                 .Where(it => it.IsDownload == false && it.IsDownloading == false)
                 .Select(it => it as MaterialModelProxy)
@@ -337,7 +337,7 @@ namespace MovieMaker.MaterialModule.ViewModels
         protected override bool CanDownloadAll(object obj)
         {
             var menustate = this.ItemsInfo
-                .Where(i => i.CategoryName == this.DownloadCateogry).Any(it => it.IsDownload == false && it.IsDownloading == false);
+                .Where(i => i.CategoryName == this.DownloadCategory).Any(it => it.IsDownload == false && it.IsDownloading == false);
             MenuItemDownAllEnable = menustate;
             return menustate;
         }
@@ -359,7 +359,7 @@ namespace MovieMaker.MaterialModule.ViewModels
 
             // Remembered for DoDownloadAll. Imported or downloaded items leave the earlier choice
             // unchanged.
-            this.DownloadCateogry = itemData.CategoryName;
+            this.DownloadCategory = itemData.CategoryName;
         }
 
         public override void DoCmdPreviewMouseLeftButtonDown(object obj)
@@ -389,11 +389,11 @@ namespace MovieMaker.MaterialModule.ViewModels
         #endregion
 
         //通过壳类目名称获取根类目
-        public MaterialCategoryItemModel GetCategoryRootByName(string cagegoryRootName)
+        public MaterialCategoryItemModel GetCategoryRootByName(string categoryRootName)
         {
             foreach (var category in this.Categories.OfType<MaterialCategoryItemModel>())
             {
-                if (category.CategoryName == cagegoryRootName)
+                if (category.CategoryName == categoryRootName)
                 {
                     return category;
                 }
