@@ -407,10 +407,9 @@ namespace MovieMaker.MaterialModule.CustomControls
             }
             else
             {
-                bool flag = double.TryParse(text, ParsingNumberStyle, CultureInfo, out val);
-                if (!flag)
+                if (!double.TryParse(text, ParsingNumberStyle, CultureInfo, out val))
                 {
-                    bool flag2 = true;
+                    bool isInvalid = true;
                     double currentValue;
                     if (!double.TryParse(currentValueText, ParsingNumberStyle, CultureInfo, out currentValue))
                     {
@@ -430,11 +429,11 @@ namespace MovieMaker.MaterialModule.CustomControls
                             if (double.TryParse(text, ParsingNumberStyle, CultureInfo,
                                 out val))
                             {
-                                flag2 = false;
+                                isInvalid = false;
                             }
                         }
                     }
-                    if (flag2)
+                    if (isInvalid)
                     {
                         // The caller catches this and reports the text as invalid, which makes
                         // OnTextChanged restore the previous Text.
@@ -483,10 +482,10 @@ namespace MovieMaker.MaterialModule.CustomControls
 
         private bool IsNumeric(string text, IFormatProvider cultureInfo)
         {
-            var currentPercentSymbol = NumberFormatInfo.GetInstance(cultureInfo);
+            var numberFormat = NumberFormatInfo.GetInstance(cultureInfo);
             // Empty text never reaches here, because ConvertTextToValue returns earlier, so
             // First() has a character to read. A lone "0" is a number; "05" is not.
-            return text.IndexOf(currentPercentSymbol.NumberDecimalSeparator) >= 0 || text.First() != '0' || text.Length == 1;
+            return text.IndexOf(numberFormat.NumberDecimalSeparator) >= 0 || text.First() != '0' || text.Length == 1;
         } 
         #endregion
     }

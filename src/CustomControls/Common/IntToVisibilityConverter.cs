@@ -5,7 +5,7 @@ using System.Windows.Data;
 
 namespace MovieMaker.MaterialModule.CustomControls.Common
 {
-    public class IntToVisibiltyConverter : IValueConverter
+    public class IntToVisibilityConverter : IValueConverter
     {
         /// <summary>
         /// A count of 0 gives Visible and any other integer gives Collapsed. The value is parsed

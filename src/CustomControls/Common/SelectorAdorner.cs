@@ -86,12 +86,12 @@ namespace MovieMaker.MaterialModule.CustomControls.Common
             // Without a background the OnMouseMove event would not be fired!
             dc.DrawRectangle(Brushes.Transparent, null, new Rect(this.RenderSize));
 
-            var BrushColor = new SolidColorBrush(Colors.LightBlue);
-            BrushColor.Opacity = 0.10;
+            var fillBrush = new SolidColorBrush(Colors.LightBlue);
+            fillBrush.Opacity = 0.10;
             // Nothing is drawn until an end point exists, so a press without movement shows no
             // rectangle.
             if (startPoint.HasValue && endPoint.HasValue)
-                dc.DrawRectangle(BrushColor, rubberbandPen, new Rect(startPoint.Value, endPoint.Value));
+                dc.DrawRectangle(fillBrush, rubberbandPen, new Rect(startPoint.Value, endPoint.Value));
         }
 
         /// <summary>

@@ -21,16 +21,16 @@ namespace MovieMaker.MaterialModule.CustomControls.Common
 
             // 100 is the default width threshold. A parameter that does not parse as an integer
             // also falls back to 100.
-            var t = 100;
+            var threshold = 100;
 
-            if (parameter != null && !int.TryParse(parameter.ToString(), out t))
+            if (parameter != null && !int.TryParse(parameter.ToString(), out threshold))
             {
-                t = 100;
+                threshold = 100;
             }
 
-            // The tooltip is returned only when the measured text is at least t wide. Returning
-            // null means no tooltip appears.
-            if (MeasureString(txt).Width < t)
+            // The tooltip is returned only when the measured text is at least threshold wide.
+            // Returning null means no tooltip appears.
+            if (MeasureString(txt).Width < threshold)
             {
                 return null;
             }

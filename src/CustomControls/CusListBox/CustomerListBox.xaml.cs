@@ -35,15 +35,15 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
         }
 
         #region Mouse Preview
-        private void PreviewHandler(object sender, object arg2)
+        private void PreviewHandler(object sender, object arg)
         {
             // This handler ends in Dispatcher.Invoke, so it can run off the UI thread. The
             // volatile flag lets a pointer that left before the delay elapsed cancel the preview.
             if (m_isMouseOver == false)
                 return;
 
-            var agrs = arg2 as Tuple<Point, MovieMaker.Models.MaterialModel>;
-            if (agrs == null)
+            var args = arg as Tuple<Point, MovieMaker.Models.MaterialModel>;
+            if (args == null)
                 return;
 
             // The message is sent on the UI thread because its receivers work with WPF objects.
@@ -52,7 +52,7 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
                 if (m_vm != null)
                 {
                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(
-                        Tuple.Create<Point, MovieMaker.Models.MaterialModel, Visibility>(agrs.Item1, agrs.Item2, Visibility.Visible),
+                        Tuple.Create<Point, MovieMaker.Models.MaterialModel, Visibility>(args.Item1, args.Item2, Visibility.Visible),
                         MovieMaker.Models.Model.EnumType.MessageTokenType.MaterialPictureMouseMove);
                 }
             });
@@ -172,11 +172,11 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
         #region Mouse Preview
         private void border_MouseEnter(object sender, MouseEventArgs e)
         {
-            FrameworkElement feele = sender as FrameworkElement;
-            if (feele == null)
+            FrameworkElement element = sender as FrameworkElement;
+            if (element == null)
                 return;
 
-            IListBoxItemData vm = feele.Tag as IListBoxItemData;
+            IListBoxItemData vm = element.Tag as IListBoxItemData;
             if (vm == null)
                 return;
 
@@ -187,10 +187,10 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
                 // converts device pixels to 96-dpi units. For example, at 144 dpi a screen X of
                 // 300 becomes 300 * 96 / 144 = 200.
                 ScreenUtil.GetSystemDPI(out double dx, out double dy);
-                Window window = Window.GetWindow(feele);
-                var relativePt = feele.TransformToAncestor(window).Transform(new Point(0, 0));
-                relativePt.X = relativePt.X + feele.ActualWidth;
-                relativePt.Y = relativePt.Y + feele.ActualHeight;
+                Window window = Window.GetWindow(element);
+                var relativePt = element.TransformToAncestor(window).Transform(new Point(0, 0));
+                relativePt.X = relativePt.X + element.ActualWidth;
+                relativePt.Y = relativePt.Y + element.ActualHeight;
                 var physicalPt = window.PointToScreen(relativePt);
                 physicalPt.X = physicalPt.X * 96d / dx;
                 physicalPt.Y = physicalPt.Y * 96d / dy;
@@ -203,11 +203,11 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
 
         private void border_MouseLeave(object sender, MouseEventArgs e)
         {
-            FrameworkElement feele = sender as FrameworkElement;
-            if (feele == null)
+            FrameworkElement element = sender as FrameworkElement;
+            if (element == null)
                 return;
 
-            IListBoxItemData vm = feele.Tag as IListBoxItemData;
+            IListBoxItemData vm = element.Tag as IListBoxItemData;
             if (vm == null)
                 return;
 
@@ -322,7 +322,7 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
             if (e.LeftButton == MouseButtonState.Pressed && EnableSelect)
             {
                 double offSet = scrllMaterial.ContentVerticalOffset;
-                double heihgt = scrllMaterial.ViewportHeight;
+                double height = scrllMaterial.ViewportHeight;
                 Point cursor = e.GetPosition(listBox);
 
                 if (adorner != null)
@@ -338,13 +338,13 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
                 }
 
                 // The cursor is in listBox coordinates, so the visible band runs from offSet to
-                // offSet + heihgt. With an offset of 200 and a viewport of 300, it scrolls up at Y
+                // offSet + height. With an offset of 200 and a viewport of 300, it scrolls up at Y
                 // ≤ 200 and down at Y ≥ 500, one line per move event.
                 if (cursor.Y <= offSet)
                 {
                     scrllMaterial.LineUp();
                 }
-                else if (cursor.Y >= offSet + heihgt)
+                else if (cursor.Y >= offSet + height)
                 {
                     scrllMaterial.LineDown();
                 }
@@ -397,7 +397,7 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
     /// <summary>
     /// 通过Int32值来判断Visiblity   0显示   非0隐藏
     /// </summary>
-    public class IntToVisibiltyConverter : IValueConverter
+    public class IntToVisibilityConverter : IValueConverter
     {
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -99,14 +99,14 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
         public static readonly DependencyProperty WaveBorderThicknessProperty =
             DependencyProperty.Register("WaveBorderThickness", typeof(double), typeof(TriangleDnldControl), new PropertyMetadata((double)2));
 
-        public SolidColorBrush WavePorgressBarColor
+        public SolidColorBrush WaveProgressBarColor
         {
-            get { return (SolidColorBrush)GetValue(WavePorgressBarColorProperty); }
-            set { SetValue(WavePorgressBarColorProperty, value); }
+            get { return (SolidColorBrush)GetValue(WaveProgressBarColorProperty); }
+            set { SetValue(WaveProgressBarColorProperty, value); }
         }
 
-        public static readonly DependencyProperty WavePorgressBarColorProperty =
-            DependencyProperty.Register("WavePorgressBarColor", typeof(SolidColorBrush), typeof(TriangleDnldControl), new PropertyMetadata(Brushes.Red));
+        public static readonly DependencyProperty WaveProgressBarColorProperty =
+            DependencyProperty.Register("WaveProgressBarColor", typeof(SolidColorBrush), typeof(TriangleDnldControl), new PropertyMetadata(Brushes.Red));
 
         public SolidColorBrush TextColor
         {
@@ -139,15 +139,15 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
             DependencyProperty.Register("MaxValue", typeof(double), typeof(TriangleDnldControl), new PropertyMetadata(0.0));
 
 
-        public String DisPlayValue
+        public String DisplayValue
         {
-            get { return (String)GetValue(DisPlayValueProperty); }
-            set { SetValue(DisPlayValueProperty, value); }
+            get { return (String)GetValue(DisplayValueProperty); }
+            set { SetValue(DisplayValueProperty, value); }
         }
 
-        // Using a DependencyProperty as the backing store for DisPlayValue.  This enables animation, styling, binding, etc...
-        public static readonly DependencyProperty DisPlayValueProperty =
-            DependencyProperty.Register("DisPlayValue", typeof(String), typeof(TriangleDnldControl), new PropertyMetadata("0"));
+        // Using a DependencyProperty as the backing store for DisplayValue.  This enables animation, styling, binding, etc...
+        public static readonly DependencyProperty DisplayValueProperty =
+            DependencyProperty.Register("DisplayValue", typeof(String), typeof(TriangleDnldControl), new PropertyMetadata("0"));
 
 
         /// <summary>
@@ -182,13 +182,13 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
                     WaveProgressHeight = 18 * rate;
                     // The invariant culture keeps '.' as the decimal separator whatever the UI
                     // language, so 12.5 always shows as "12.5".
-                    DisPlayValue = Value.ToString(CultureInfo.InvariantCulture);
+                    DisplayValue = Value.ToString(CultureInfo.InvariantCulture);
                 }
                 else
                 {
                     // A negative progress value is shown as empty, with the text "0".
                     WaveProgressHeight = 0;
-                    DisPlayValue = "0";
+                    DisplayValue = "0";
                 }
             }
         }

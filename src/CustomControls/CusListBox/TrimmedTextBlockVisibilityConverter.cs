@@ -16,8 +16,8 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
                 return Visibility.Collapsed;
             }
             // The cast requires a TextBlock; any other non-null value throws InvalidCastException.
-            var text_boxt = (TextBlock)value;
-            if (IsTextTrimmed(text_boxt))
+            var textBlock = (TextBlock)value;
+            if (IsTextTrimmed(textBlock))
             {
                 return Visibility.Visible;
             }

@@ -238,10 +238,10 @@ namespace MovieMaker.MaterialModule.CustomControls.CusListBox
                 // again here. The double-click command follows, so both fire in that order.
                 if (e.ClickCount == 2)
                 {
-                    var c = element.GetValue(CmdDoubleClickDnldProperty) as ICommand;
-                    if (c != null && c.CanExecute(element.DataContext))
+                    var cmdDoubleClick = element.GetValue(CmdDoubleClickDnldProperty) as ICommand;
+                    if (cmdDoubleClick != null && cmdDoubleClick.CanExecute(element.DataContext))
                     {
-                        c.Execute(element.DataContext);//执行命令
+                        cmdDoubleClick.Execute(element.DataContext);//执行命令
                     }
                 }
                 // The event is marked handled only when the command ran. A refused CanExecute lets
