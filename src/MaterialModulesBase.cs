@@ -54,7 +54,7 @@ namespace MovieMaker.MaterialModule
             _dicImageSourceCache = new ConcurrentDictionary<string, ImageSource>();
 
             // 添加事件
-            (this.ItemsInfo as System.Collections.ObjectModel.ObservableCollection<IListBoxItemData>).CollectionChanged += OnEventCollectionChanged;
+            this.ItemsInfo.CollectionChanged += OnEventCollectionChanged;
 
             // 设置素材库下载进度的监听事件
             ApiClient.SetDownLoadProgressUp(resourceType, DownLoadProgressUpdate);
@@ -258,23 +258,23 @@ namespace MovieMaker.MaterialModule
 
             try
             {
-                string origionalFileName = filePath;
+                string originalFileName = filePath;
                 // Video thumbnails are derived per material ID. A video whose source is missing
                 // starts from its not-found placeholder instead.
                 if (material.RealData._Type == MaterialType.VIDEO)
                 {
                     if (material.RealData.IsNotFound)
                     {
-                        origionalFileName = material.RealData.NotFoundThumImage;
+                        originalFileName = material.RealData.NotFoundThumImage;
                     }
-                    origionalFileName = ImageSourceUtil.GetThumbImageOfMaterialView(origionalFileName, material.ID);
+                    originalFileName = ImageSourceUtil.GetThumbImageOfMaterialView(originalFileName, material.ID);
                 }
 
                 // Only existing files are loaded. Otherwise ImgSource stays as it was.
-                if (System.IO.File.Exists(origionalFileName))
+                if (System.IO.File.Exists(originalFileName))
                 {
-                    material.ThumbImage = origionalFileName;
-                    filePath = origionalFileName;
+                    material.ThumbImage = originalFileName;
+                    filePath = originalFileName;
                     ImageSource imgSource = ImageSourceUtil.GetImageSource(filePath);
                     // Thumbnails are never cached for the Image panel. The other types keep them
                     // by material ID.

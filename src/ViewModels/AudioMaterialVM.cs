@@ -71,11 +71,11 @@ namespace MovieMaker.MaterialModule.ViewModels
             // "A1|False", so a missing copy is counted separately. RestoreSelectCounter splits on
             // '|', so the ID must not contain '|'.
             string keyString = materialModel.ID + "|" + materialModel.IsNotFound.ToString();
-            int SelectCounter = 0;
-            // A missing key leaves SelectCounter at 0, so the first add stores 1.
-            _dicSelectCounter.TryGetValue(keyString, out SelectCounter);
-            SelectCounter++;
-            _dicSelectCounter[keyString] = SelectCounter;
+            int selectCounter = 0;
+            // A missing key leaves selectCounter at 0, so the first add stores 1.
+            _dicSelectCounter.TryGetValue(keyString, out selectCounter);
+            selectCounter++;
+            _dicSelectCounter[keyString] = selectCounter;
 
             // Every matching entry gets the new count and is deselected.
             foreach (var p in ItemsInfo.Where(t => t.ID == materialModel.ID && t.IsNotFound == materialModel.IsNotFound))
@@ -83,7 +83,7 @@ namespace MovieMaker.MaterialModule.ViewModels
                 if (p is MaterialModelProxy)
                 {
                     var dataObj = p as MaterialModelProxy;
-                    dataObj.SelectCounter = SelectCounter;
+                    dataObj.SelectCounter = selectCounter;
                     dataObj.IsSelected = false;
                 }
             }
@@ -92,22 +92,22 @@ namespace MovieMaker.MaterialModule.ViewModels
         public void ReduceMaterialCounter(MaterialModel materialModel)
         {
             string keyString = materialModel.ID + "|" + materialModel.IsNotFound.ToString();
-            int SelectCounter = 0;
-            _dicSelectCounter.TryGetValue(keyString, out SelectCounter);
-            SelectCounter--;
+            int selectCounter = 0;
+            _dicSelectCounter.TryGetValue(keyString, out selectCounter);
+            selectCounter--;
 
             // The count never goes below 0. Reducing an unknown key still stores it with 0.
-            if (SelectCounter < 0)
-                SelectCounter = 0;
+            if (selectCounter < 0)
+                selectCounter = 0;
 
-            _dicSelectCounter[keyString] = SelectCounter;
+            _dicSelectCounter[keyString] = selectCounter;
 
             foreach (var p in ItemsInfo.Where(t => t.ID == materialModel.ID && t.IsNotFound == materialModel.IsNotFound))
             {
                 if (p is MaterialModelProxy)
                 {
                     var dataObj = p as MaterialModelProxy;
-                    dataObj.SelectCounter = SelectCounter;
+                    dataObj.SelectCounter = selectCounter;
                     dataObj.IsSelected = false;
                 }
             }
